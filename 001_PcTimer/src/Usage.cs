@@ -153,7 +153,7 @@ namespace PcTimer
 
 			sql = "UPDATE UsedDate SET inTime=? WHERE id=" + id;
 
-			result = Convert.ToInt32(d.ExecScalar(sql, minutes.ToString() + ":" + time1[1]));
+			result = d.WriteQuery(sql, minutes.ToString() + ":" + time1[1]);
 
 			d.Disconnect();
 

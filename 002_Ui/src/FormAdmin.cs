@@ -162,6 +162,7 @@ namespace Ui
         private void btnUsed_Click(object sender, EventArgs e)
         {
             btnDelete.Visible = true;
+            btnDelete.Enabled = true;
 
             LoadUsedPass();
         }
