@@ -136,6 +136,10 @@ namespace PcTimer
 			int result = 0;
 			int id = UsedDateId(uid);
 
+			// no session to extend, so no row is changed
+			if(id == 0)
+				return result;
+
 			d = new Datasource(path);
 
 			string sql = "SELECT inTime FROM UsedDate WHERE id=" + id;
