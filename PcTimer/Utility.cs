@@ -11,9 +11,9 @@ namespace PcTimer
 		public string[] SplitTime(string s)
 		{
 			char[] charsToSplit = new Char[] {':'};
-			string[] secondLine = s.Split(charsToSplit);
+			string[] fields = s.Split(charsToSplit);
 			
-			return secondLine;
+			return fields;
 		}
 
 		// method for counting used time
@@ -22,30 +22,28 @@ namespace PcTimer
 			char[] charsToSplit = new Char[] {':'};
 			string[] time1 = tm1.Split(charsToSplit);
 			string[] time2 = tm2.Split(charsToSplit);
-			string result = string.Empty;
-			string hr = string.Empty;
-			// Borrows one hour as 60 minutes so the minute difference stays non-negative, e.g.
+			// Borrows one minute as 60 seconds so the seconds difference stays non-negative, e.g.
 			// "02:10" minus "01:50" gives 10+60-50=20 and 2-1-1=0, so "00:20".
-			int mn = Convert.ToInt32(time1[1]) + 60 - Convert.ToInt32(time2[1]);
-			int hours = Convert.ToInt32(time1[0]) - 1 - Convert.ToInt32(time2[0]);
+			int seconds = Convert.ToInt32(time1[1]) + 60 - Convert.ToInt32(time2[1]);
+			int minutes = Convert.ToInt32(time1[0]) - 1 - Convert.ToInt32(time2[0]);
 			
-			// Returns the borrowed hour when it was not needed, e.g. "02:50" minus "01:10" gives
-			// 100, so 40 with hours back to 1.
-			if(mn > 59)
+			// Returns the borrowed minute when it was not needed, e.g. "02:50" minus "01:10" gives
+			// 100, so 40 with minutes back to 1.
+			if(seconds > 59)
 			{
-				mn -= 60;
-				hours++;
+				seconds -= 60;
+				minutes++;
 			}
 
-			if(hours < 10)
-				time1[0] = "0" + hours.ToString();
+			if(minutes < 10)
+				time1[0] = "0" + minutes.ToString();
 			else
-				time1[0] = hours.ToString();
+				time1[0] = minutes.ToString();
 
-			if(mn < 10)
-				time1[1] = "0" + mn.ToString();
+			if(seconds < 10)
+				time1[1] = "0" + seconds.ToString();
 			else
-				time1[1] = mn.ToString();
+				time1[1] = seconds.ToString();
 
 			return time1[0] + ":" + time1[1];
 		}
