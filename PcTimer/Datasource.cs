@@ -5,7 +5,7 @@ using System.Data.OleDb;
 namespace PcTimer
 {
 	/// <summary>
-	/// Summary description for DataConnection.
+	/// Summary description for Datasource.
 	/// </summary>
 	public class Datasource
 	{

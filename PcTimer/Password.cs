@@ -98,7 +98,7 @@ namespace PcTimer
 		private bool InOut(int id, bool val)
 		{
 			string sql = "UPDATE Login SET login=" + val + " WHERE id=" + id;
-			if(Convert.ToInt32(d.WriteQuery(sql)) > 0)
+			if(d.WriteQuery(sql) > 0)
 			{
 				this.Id = id;
 				return true;

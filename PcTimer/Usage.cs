@@ -4,7 +4,7 @@ using System.Data;
 namespace PcTimer
 {
 	/// <summary>
-	/// Summary description for UsedDateTime.
+	/// Summary description for Usage.
 	/// </summary>
 	public class Usage
 	{
@@ -146,10 +146,8 @@ namespace PcTimer
 
 			string intime = Convert.ToString(d.ExecScalar(sql));
 
-			string tm = intime;
-
 			char[] charsToSplit = new Char[] {':'};
-			string[] time1 = tm.Split(charsToSplit);
+			string[] time1 = intime.Split(charsToSplit);
 
 			// Shifts only the leading field of inTime by the given amount and keeps the text after
 			// the first ':'.
@@ -189,7 +187,6 @@ namespace PcTimer
 		public string RemainingTime(int id)
 		{
 			d = new Datasource(path);
-			string[] timeData = {"0", "0"};
 			string sql = "SELECT timeLeft FROM Login WHERE id=" + id;
 			string result = Convert.ToString(d.ExecScalar(sql));
 			d.Disconnect();
